@@ -78,7 +78,7 @@ namespace SaveUs
             // when the tree is planted. A toxic exactly 5 away is not taught.
             Vector2 toPos = new Vector2(x, y);
             //foreach toxic on planet, get skill
-            for (int i = 0; i < planet.toxici.Length; i++)
+            for (int i = 0; i < planet.toxici.Count; i++)
             {
                 ToxicModel currentToxic = planet.toxici[i];
                 Vector2 currentToxicPos = new Vector2(currentToxic.X, currentToxic.Y);
