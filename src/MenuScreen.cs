@@ -131,7 +131,7 @@ namespace SaveUs
 
             spriteBatch.Begin();
 
-            Vector2 position = new Vector2(0, 250);
+            Vector2 position = new Vector2(0, 200);
 
             for (int i = 0; i < menuEntries.Count; i++)
             {
