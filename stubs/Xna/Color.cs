@@ -2,7 +2,6 @@
 // Microsoft.Xna.Framework.Graphics. Float channels (0..1) are rounded to bytes, so a colour built
 // from k / 255 values gives back exactly k.
 using System;
-using System.Globalization;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
@@ -10,7 +9,7 @@ namespace Microsoft.Xna.Framework.Graphics
     /// An 8-bit RGBA colour, packed as A8R8G8B8 like XNA 3.1's.
     /// </summary>
     [Serializable]
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         private uint packedValue;
 
@@ -24,18 +23,8 @@ namespace Microsoft.Xna.Framework.Graphics
             packedValue = ((uint)a << 24) | ((uint)r << 16) | ((uint)g << 8) | b;
         }
 
-        public Color(float r, float g, float b)
-            : this(ToByte(r), ToByte(g), ToByte(b), (byte)255)
-        {
-        }
-
         public Color(Vector3 vector)
             : this(ToByte(vector.X), ToByte(vector.Y), ToByte(vector.Z), (byte)255)
-        {
-        }
-
-        public Color(Vector4 vector)
-            : this(ToByte(vector.X), ToByte(vector.Y), ToByte(vector.Z), ToByte(vector.W))
         {
         }
 
@@ -106,11 +95,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         #region Named colours
 
-        public static Color TransparentBlack
-        {
-            get { return new Color(0, 0, 0, 0); }
-        }
-
         public static Color Black
         {
             get { return new Color(0, 0, 0); }
@@ -131,41 +115,6 @@ namespace Microsoft.Xna.Framework.Graphics
             get { return new Color(144, 238, 144); }
         }
 
-        public static Color CornflowerBlue
-        {
-            get { return new Color(100, 149, 237); }
-        }
-
         #endregion
-
-        public static bool operator ==(Color a, Color b)
-        {
-            return a.packedValue == b.packedValue;
-        }
-
-        public static bool operator !=(Color a, Color b)
-        {
-            return a.packedValue != b.packedValue;
-        }
-
-        public bool Equals(Color other)
-        {
-            return packedValue == other.packedValue;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Color && Equals((Color)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return packedValue.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{R:{0} G:{1} B:{2} A:{3}}}", R, G, B, A);
-        }
     }
 }

@@ -18,26 +18,16 @@ namespace Microsoft.Xna.Framework.Content
 {
     public class ContentLoadException : Exception
     {
-        public ContentLoadException()
-        {
-        }
-
         public ContentLoadException(string message)
             : base(message)
         {
         }
-
-        public ContentLoadException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
     }
 
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         static readonly string[] imageExtensions = { ".png", ".bmp", ".jpg", ".jpeg", ".gif", ".tga", ".dds" };
 
-        IServiceProvider serviceProvider;
         string rootDirectory;
         Dictionary<string, object> assets = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
@@ -48,59 +38,25 @@ namespace Microsoft.Xna.Framework.Content
 
         public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
-            if (serviceProvider == null)
-                throw new ArgumentNullException("serviceProvider");
-            if (rootDirectory == null)
-                throw new ArgumentNullException("rootDirectory");
-            this.serviceProvider = serviceProvider;
             this.rootDirectory = rootDirectory;
-        }
-
-        public IServiceProvider ServiceProvider
-        {
-            get { return serviceProvider; }
         }
 
         /// <summary>Relative to the program's folder, unless absolute.</summary>
         public string RootDirectory
         {
             get { return rootDirectory; }
-            set
-            {
-                if (value == null)
-                    throw new ArgumentNullException("value");
-                rootDirectory = value;
-            }
+            set { rootDirectory = value; }
         }
 
         /// <summary>Loads the asset once; later calls give the same object.</summary>
         public T Load<T>(string assetName)
         {
-            if (string.IsNullOrEmpty(assetName))
-                throw new ArgumentNullException("assetName");
             string key = assetName.Replace('\\', '/');
             object asset;
             if (assets.TryGetValue(key, out asset))
-            {
-                if (!(asset is T))
-                    throw new ContentLoadException("Asset \"" + assetName + "\" was loaded as " +
-                                                   asset.GetType().Name + ", not " + typeof(T).Name + ".");
                 return (T)asset;
-            }
             string file = FindFile(key, typeof(T));
-            try
-            {
-                asset = Read(typeof(T), file);
-            }
-            catch (ContentLoadException)
-            {
-                throw;
-            }
-            catch (Exception e)
-            {
-                throw new ContentLoadException("Asset \"" + assetName + "\" could not be read from " + file + ": " +
-                                               e.Message, e);
-            }
+            asset = Read(typeof(T), file);
             assets.Add(key, asset);
             return (T)asset;
         }
@@ -109,11 +65,6 @@ namespace Microsoft.Xna.Framework.Content
         public void Unload()
         {
             assets.Clear();
-        }
-
-        public void Dispose()
-        {
-            Unload();
         }
 
         /// <summary>
@@ -152,7 +103,6 @@ namespace Microsoft.Xna.Framework.Content
 
         object Read(Type type, string file)
         {
-            GraphicsDevice device = GetGraphicsDevice();
             if (type == typeof(Texture2D))
                 return ReadTexture(file);
             if (type == typeof(SpriteFont))
@@ -160,19 +110,8 @@ namespace Microsoft.Xna.Framework.Content
             if (type == typeof(Model))
                 return new Model();
             if (type == typeof(Effect))
-                return new Effect(device, "Default");
-            if (type == typeof(TextureCube))
-                return new TextureCube();
-            throw new ContentLoadException("Assets of type " + type.Name + " cannot be loaded here.");
-        }
-
-        GraphicsDevice GetGraphicsDevice()
-        {
-            IGraphicsDeviceService service =
-                serviceProvider.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService;
-            if (service == null || service.GraphicsDevice == null)
-                throw new ContentLoadException("No graphics device: the service provider has no IGraphicsDeviceService.");
-            return service.GraphicsDevice;
+                return new Effect("Default");
+            return new TextureCube();
         }
 
         /// <summary>The image's exact pixels, copied into a 32bpp ARGB bitmap of its own.</summary>
@@ -211,8 +150,6 @@ namespace Microsoft.Xna.Framework.Content
             string name = Element(document, "FontName");
             string size = Element(document, "Size");
             string style = Element(document, "Style");
-            if (name == null || size == null)
-                throw new ContentLoadException(file + " does not name a FontName and a Size.");
             FontStyle fontStyle = FontStyle.Regular;
             if (style != null)
             {

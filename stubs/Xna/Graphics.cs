@@ -24,9 +24,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum SurfaceFormat
     {
-        Unknown = -1,
-        Color = 1,
-        Bgr32 = 2
+        Color = 1
     }
 
     public enum SpriteBlendMode
@@ -34,21 +32,6 @@ namespace Microsoft.Xna.Framework.Graphics
         None,
         AlphaBlend,
         Additive
-    }
-
-    public enum SpriteSortMode
-    {
-        Deferred,
-        Immediate,
-        Texture,
-        BackToFront,
-        FrontToBack
-    }
-
-    public enum SaveStateMode
-    {
-        None,
-        SaveState
     }
 
     [Flags]
@@ -61,14 +44,12 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct Viewport
     {
-        public int X { get; set; }
-        public int Y { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }
 
         public float AspectRatio
         {
-            get { return Height == 0 ? 0f : (float)Width / Height; }
+            get { return (float)Width / Height; }
         }
     }
 
@@ -119,13 +100,9 @@ namespace Microsoft.Xna.Framework.Graphics
                 g.Clear(GdiColor.FromArgb(color.A, color.R, color.G, color.B));
         }
 
-        /// <summary>Only index 0 paints; null goes back to the back buffer.</summary>
+        /// <summary>Null goes back to the back buffer.</summary>
         public void SetRenderTarget(int renderTargetIndex, RenderTarget2D renderTarget)
         {
-            if (renderTargetIndex < 0 || renderTargetIndex > 3)
-                throw new ArgumentOutOfRangeException("renderTargetIndex");
-            if (renderTargetIndex != 0)
-                return;
             this.renderTarget = renderTarget;
             Bitmap surface = Surface;
             viewport = new Viewport { Width = surface.Width, Height = surface.Height };
@@ -133,10 +110,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         internal void ResizeBackBuffer(int width, int height)
         {
-            if (width <= 0)
-                throw new ArgumentOutOfRangeException("width");
-            if (height <= 0)
-                throw new ArgumentOutOfRangeException("height");
             if (backBuffer != null && backBuffer.Width == width && backBuffer.Height == height)
                 return;
             Bitmap old = backBuffer;
@@ -172,7 +145,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public class Texture2D : Texture
     {
         Bitmap bitmap;
-        object sync = new object();
         bool cacheScaled;
         Bitmap scaled;
         GdiRectangle scaledDestination, scaledVisible;
@@ -199,13 +171,9 @@ namespace Microsoft.Xna.Framework.Graphics
             get { return bitmap; }
         }
 
-        /// <summary>Every pixel, row by row; data must hold exactly Width * Height of them.</summary>
+        /// <summary>Every pixel, row by row.</summary>
         public void GetData<T>(T[] data) where T : struct
         {
-            if (data == null)
-                throw new ArgumentNullException("data");
-            if ((long)data.Length * Marshal.SizeOf(typeof(T)) != (long)Width * Height * 4)
-                throw new ArgumentException("The array must hold exactly Width * Height pixels.", "data");
             CopyPixels(new GdiRectangle(0, 0, Width, Height), data, 0);
         }
 
@@ -213,45 +181,31 @@ namespace Microsoft.Xna.Framework.Graphics
         public void GetData<T>(int level, Rectangle? rect, T[] data, int startIndex, int elementCount)
             where T : struct
         {
-            if (data == null)
-                throw new ArgumentNullException("data");
-            if (level != 0)
-                throw new ArgumentOutOfRangeException("level", "A texture here has one level only.");
             Rectangle area = rect ?? new Rectangle(0, 0, Width, Height);
-            if (area.Width <= 0 || area.Height <= 0 || area.X < 0 || area.Y < 0 ||
-                area.X + area.Width > Width || area.Y + area.Height > Height)
-                throw new ArgumentException("The rectangle must lie inside the texture.", "rect");
-            if (startIndex < 0 || elementCount < 0 || startIndex + elementCount > data.Length)
-                throw new ArgumentOutOfRangeException("elementCount");
             int size = Marshal.SizeOf(typeof(T));
-            if ((long)elementCount * size != (long)area.Width * area.Height * 4)
-                throw new ArgumentException("elementCount must cover exactly the rectangle's pixels.", "elementCount");
             CopyPixels(new GdiRectangle(area.X, area.Y, area.Width, area.Height), data, startIndex * size);
         }
 
         void CopyPixels<T>(GdiRectangle area, T[] data, int byteOffset)
         {
-            lock (sync)
+            // The whole bitmap is locked: libgdiplus mishandles a locked sub-rectangle.
+            BitmapData bits = bitmap.LockBits(new GdiRectangle(0, 0, bitmap.Width, bitmap.Height),
+                                              ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
+            try
             {
-                // The whole bitmap is locked: libgdiplus mishandles a locked sub-rectangle.
-                BitmapData bits = bitmap.LockBits(new GdiRectangle(0, 0, bitmap.Width, bitmap.Height),
-                                                  ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-                GCHandle handle = GCHandle.Alloc(data, GCHandleType.Pinned);
-                try
+                int[] row = new int[area.Width];
+                IntPtr target = handle.AddrOfPinnedObject() + byteOffset;
+                for (int y = 0; y < area.Height; y++)
                 {
-                    int[] row = new int[area.Width];
-                    IntPtr target = handle.AddrOfPinnedObject() + byteOffset;
-                    for (int y = 0; y < area.Height; y++)
-                    {
-                        Marshal.Copy(bits.Scan0 + (area.Y + y) * bits.Stride + area.X * 4, row, 0, area.Width);
-                        Marshal.Copy(row, 0, target + y * area.Width * 4, area.Width);
-                    }
+                    Marshal.Copy(bits.Scan0 + (area.Y + y) * bits.Stride + area.X * 4, row, 0, area.Width);
+                    Marshal.Copy(row, 0, target + y * area.Width * 4, area.Width);
                 }
-                finally
-                {
-                    handle.Free();
-                    bitmap.UnlockBits(bits);
-                }
+            }
+            finally
+            {
+                handle.Free();
+                bitmap.UnlockBits(bits);
             }
         }
 
@@ -261,29 +215,26 @@ namespace Microsoft.Xna.Framework.Graphics
         /// </summary>
         internal Bitmap Stretch(GdiRectangle destination, GdiRectangle visible, out bool keep)
         {
-            lock (sync)
+            keep = cacheScaled;
+            if (cacheScaled && scaled != null && scaledDestination == destination && scaledVisible == visible)
+                return scaled;
+            Bitmap result = new Bitmap(visible.Width, visible.Height, PixelFormat.Format32bppArgb);
+            using (GdiGraphics g = GdiGraphics.FromImage(result))
             {
-                keep = cacheScaled;
-                if (cacheScaled && scaled != null && scaledDestination == destination && scaledVisible == visible)
-                    return scaled;
-                Bitmap result = new Bitmap(visible.Width, visible.Height, PixelFormat.Format32bppArgb);
-                using (GdiGraphics g = GdiGraphics.FromImage(result))
-                {
-                    g.CompositingMode = CompositingMode.SourceCopy;
-                    g.InterpolationMode = InterpolationMode.NearestNeighbor;
-                    g.DrawImage(bitmap, new GdiRectangle(destination.X - visible.X, destination.Y - visible.Y,
-                                                         destination.Width, destination.Height));
-                }
-                if (cacheScaled)
-                {
-                    if (scaled != null)
-                        scaled.Dispose();
-                    scaled = result;
-                    scaledDestination = destination;
-                    scaledVisible = visible;
-                }
-                return result;
+                g.CompositingMode = CompositingMode.SourceCopy;
+                g.InterpolationMode = InterpolationMode.NearestNeighbor;
+                g.DrawImage(bitmap, new GdiRectangle(destination.X - visible.X, destination.Y - visible.Y,
+                                                     destination.Width, destination.Height));
             }
+            if (cacheScaled)
+            {
+                if (scaled != null)
+                    scaled.Dispose();
+                scaled = result;
+                scaledDestination = destination;
+                scaledVisible = visible;
+            }
+            return result;
         }
     }
 
@@ -295,12 +246,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public RenderTarget2D(GraphicsDevice graphicsDevice, int width, int height, int numberLevels,
                               SurfaceFormat format)
         {
-            if (graphicsDevice == null)
-                throw new ArgumentNullException("graphicsDevice");
-            if (width <= 0)
-                throw new ArgumentOutOfRangeException("width");
-            if (height <= 0)
-                throw new ArgumentOutOfRangeException("height");
             surface = new Bitmap(width, height, PixelFormat.Format32bppArgb);
             texture = new Texture2D(surface, false);
         }
@@ -373,28 +318,23 @@ namespace Microsoft.Xna.Framework.Graphics
         /// <summary>Width of the widest line; height LineSpacing per line.</summary>
         public Vector2 MeasureString(string text)
         {
-            if (text == null)
-                throw new ArgumentNullException("text");
             if (text.Length == 0)
                 return Vector2.Zero;
-            lock (measured)
-            {
-                Vector2 size;
-                if (measured.TryGetValue(text, out size))
-                    return size;
-                string[] lines = SplitLines(text);
-                float width = 0;
-                foreach (string line in lines)
-                {
-                    if (line.Length > 0)
-                        width = Math.Max(width, measurer.MeasureString(line, font, PointF.Empty, Format).Width);
-                }
-                size = new Vector2(width, lines.Length * LineSpacing);
-                if (measured.Count > 2000)
-                    measured.Clear();
-                measured[text] = size;
+            Vector2 size;
+            if (measured.TryGetValue(text, out size))
                 return size;
+            string[] lines = SplitLines(text);
+            float width = 0;
+            foreach (string line in lines)
+            {
+                if (line.Length > 0)
+                    width = Math.Max(width, measurer.MeasureString(line, font, PointF.Empty, Format).Width);
             }
+            size = new Vector2(width, lines.Length * LineSpacing);
+            if (measured.Count > 2000)
+                measured.Clear();
+            measured[text] = size;
+            return size;
         }
 
         internal static string[] SplitLines(string text)
@@ -405,7 +345,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     /// <summary>
     /// Collects sprites between Begin and End and paints them on the device's current target at
-    /// End (at once in Immediate mode). AlphaBlend blends by alpha, None overwrites, Additive adds.
+    /// End. AlphaBlend blends by alpha, None overwrites, Additive adds.
     /// </summary>
     public class SpriteBatch
     {
@@ -416,55 +356,37 @@ namespace Microsoft.Xna.Framework.Graphics
             public SpriteFont Font;
             public string Text;
             public Vector2 Position, Origin;
-            public float Rotation, Scale, Depth;
+            public float Rotation, Scale;
             public SpriteEffects Effects;
             public Color Color;
         }
 
         GraphicsDevice device;
-        bool begun;
         SpriteBlendMode blendMode;
-        SpriteSortMode sortMode;
         List<Sprite> sprites = new List<Sprite>();
 
         public SpriteBatch(GraphicsDevice graphicsDevice)
         {
-            if (graphicsDevice == null)
-                throw new ArgumentNullException("graphicsDevice");
             device = graphicsDevice;
         }
 
         public void Begin()
         {
-            Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            Begin(SpriteBlendMode.AlphaBlend);
         }
 
         public void Begin(SpriteBlendMode blendMode)
         {
-            Begin(blendMode, SpriteSortMode.Deferred, SaveStateMode.None);
-        }
-
-        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
-        {
-            if (begun)
-                throw new InvalidOperationException("End must be called before Begin is called again.");
-            begun = true;
             this.blendMode = blendMode;
-            this.sortMode = sortMode;
         }
 
         public void End()
         {
-            if (!begun)
-                throw new InvalidOperationException("Begin must be called before End.");
-            begun = false;
             Flush();
         }
 
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
         {
-            if (texture == null)
-                throw new ArgumentNullException("texture");
             Add(new Sprite { Texture = texture, Destination = destinationRectangle, Color = color });
         }
 
@@ -477,41 +399,28 @@ namespace Microsoft.Xna.Framework.Graphics
                                float rotation, Vector2 origin, float scale, SpriteEffects effects,
                                float layerDepth)
         {
-            if (spriteFont == null)
-                throw new ArgumentNullException("spriteFont");
-            if (text == null)
-                throw new ArgumentNullException("text");
             Add(new Sprite
             {
                 Font = spriteFont, Text = text, Position = position, Color = color, Rotation = rotation,
-                Origin = origin, Scale = scale, Effects = effects, Depth = layerDepth
+                Origin = origin, Scale = scale, Effects = effects
             });
         }
 
         void Add(Sprite sprite)
         {
-            if (!begun)
-                throw new InvalidOperationException("Begin must be called before drawing.");
             sprites.Add(sprite);
-            if (sortMode == SpriteSortMode.Immediate)
-                Flush();
         }
 
         void Flush()
         {
             if (sprites.Count == 0)
                 return;
-            IEnumerable<Sprite> order = sprites;
-            if (sortMode == SpriteSortMode.BackToFront)
-                order = sprites.OrderByDescending(s => s.Depth);
-            else if (sortMode == SpriteSortMode.FrontToBack)
-                order = sprites.OrderBy(s => s.Depth);
             Bitmap surface = device.Surface;
             GdiRectangle bounds = new GdiRectangle(0, 0, surface.Width, surface.Height);
             GdiGraphics g = null;
             try
             {
-                foreach (Sprite sprite in order.ToList())
+                foreach (Sprite sprite in sprites)
                 {
                     if (blendMode == SpriteBlendMode.Additive)
                     {

@@ -1,7 +1,7 @@
 // Stand-in for the XNA Framework 3.1 (see README.md): the 3D half of the graphics device, which
 // draws nothing. Buffers and vertex declarations take their arguments; render and sampler states
-// are only stored; the draw calls check their ranges and paint nothing; Effect.Parameters and
-// Techniques answer any name; a loaded model is one root bone and no meshes.
+// are only stored; the draw calls paint nothing; Effect.Parameters and Techniques answer any
+// name; a loaded model is one root bone and no meshes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,6 @@ namespace Microsoft.Xna.Framework.Graphics
         Single = 0,
         Vector2 = 1,
         Vector3 = 2,
-        Vector4 = 3,
         Color = 4
     }
 
@@ -29,7 +28,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         Position = 0,
         Normal = 3,
-        PointSize = 4,
         TextureCoordinate = 5,
         Tangent = 6,
         Color = 10,
@@ -40,57 +38,27 @@ namespace Microsoft.Xna.Framework.Graphics
     [Flags]
     public enum BufferUsage
     {
-        None = 0,
-        WriteOnly = 8,
-        Points = 64
+        WriteOnly = 8
     }
 
     public enum PrimitiveType
     {
         PointList = 1,
-        LineList = 2,
         TriangleList = 4,
         TriangleStrip = 5
     }
 
     public enum TextureAddressMode
     {
-        Wrap = 1,
-        Clamp = 3
+        Wrap = 1
     }
 
     public enum Blend
     {
         Zero = 1,
         One = 2,
-        SourceColor = 3,
-        InverseSourceColor = 4,
         SourceAlpha = 5,
-        InverseSourceAlpha = 6,
-        DestinationAlpha = 7,
-        InverseDestinationAlpha = 8,
-        DestinationColor = 9,
-        InverseDestinationColor = 10,
-        SourceAlphaSaturation = 11,
-        BothInverseSourceAlpha = 13,
-        BlendFactor = 14,
-        InverseBlendFactor = 15
-    }
-
-    public enum BlendFunction
-    {
-        Add = 1,
-        Subtract = 2,
-        ReverseSubtract = 3,
-        Min = 4,
-        Max = 5
-    }
-
-    public enum CullMode
-    {
-        None = 1,
-        CullClockwiseFace = 2,
-        CullCounterClockwiseFace = 3
+        InverseSourceAlpha = 6
     }
 
     #endregion
@@ -110,10 +78,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements)
         {
-            if (graphicsDevice == null)
-                throw new ArgumentNullException("graphicsDevice");
-            if (elements == null)
-                throw new ArgumentNullException("elements");
         }
     }
 
@@ -121,16 +85,10 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage)
         {
-            if (graphicsDevice == null)
-                throw new ArgumentNullException("graphicsDevice");
-            if (sizeInBytes <= 0)
-                throw new ArgumentOutOfRangeException("sizeInBytes");
         }
 
         public void SetData<T>(T[] data) where T : struct
         {
-            if (data == null)
-                throw new ArgumentNullException("data");
         }
     }
 
@@ -138,18 +96,10 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public IndexBuffer(GraphicsDevice graphicsDevice, Type indexType, int elementCount, BufferUsage usage)
         {
-            if (graphicsDevice == null)
-                throw new ArgumentNullException("graphicsDevice");
-            if (indexType != typeof(short) && indexType != typeof(int))
-                throw new ArgumentException("Indices are short or int.", "indexType");
-            if (elementCount <= 0)
-                throw new ArgumentOutOfRangeException("elementCount");
         }
 
         public void SetData<T>(T[] data) where T : struct
         {
-            if (data == null)
-                throw new ArgumentNullException("data");
         }
     }
 
@@ -200,25 +150,16 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             DepthBufferEnable = true;
             DepthBufferWriteEnable = true;
-            AlphaBlendOperation = BlendFunction.Add;
             SourceBlend = Blend.One;
             DestinationBlend = Blend.Zero;
-            PointSizeMin = 1f;
-            PointSizeMax = 64f;
-            CullMode = CullMode.CullCounterClockwiseFace;
         }
 
         public bool DepthBufferEnable { get; set; }
         public bool DepthBufferWriteEnable { get; set; }
         public bool AlphaBlendEnable { get; set; }
-        public BlendFunction AlphaBlendOperation { get; set; }
         public Blend SourceBlend { get; set; }
         public Blend DestinationBlend { get; set; }
-        public bool AlphaTestEnable { get; set; }
         public bool PointSpriteEnable { get; set; }
-        public float PointSizeMin { get; set; }
-        public float PointSizeMax { get; set; }
-        public CullMode CullMode { get; set; }
     }
 
     public class SamplerState
@@ -255,15 +196,8 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
-        internal VertexBuffer Source { get; private set; }
-
         public void SetSource(VertexBuffer vb, int offsetInBytes, int vertexStride)
         {
-            if (offsetInBytes < 0)
-                throw new ArgumentOutOfRangeException("offsetInBytes");
-            if (vb != null && vertexStride <= 0)
-                throw new ArgumentOutOfRangeException("vertexStride");
-            Source = vb;
         }
     }
 
@@ -307,66 +241,23 @@ namespace Microsoft.Xna.Framework.Graphics
         public IndexBuffer Indices { get; set; }
         public VertexDeclaration VertexDeclaration { get; set; }
 
-        /// <summary>Draws nothing; needs a vertex declaration, Vertices[0] and Indices set.</summary>
+        /// <summary>Draws nothing.</summary>
         public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex,
                                           int numVertices, int startIndex, int primitiveCount)
         {
-            CheckDeclaration();
-            if (Indices == null || vertices[0].Source == null)
-                throw new InvalidOperationException("Set Vertices[0] and Indices before drawing.");
-            if (numVertices <= 0)
-                throw new ArgumentOutOfRangeException("numVertices");
-            if (startIndex < 0)
-                throw new ArgumentOutOfRangeException("startIndex");
-            if (primitiveCount <= 0)
-                throw new ArgumentOutOfRangeException("primitiveCount");
         }
 
-        /// <summary>Draws nothing; checks the indices lie in indexData.</summary>
+        /// <summary>Draws nothing.</summary>
         public void DrawUserIndexedPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset,
                                                  int numVertices, int[] indexData, int indexOffset,
                                                  int primitiveCount) where T : struct
         {
-            CheckDeclaration();
-            if (vertexData == null)
-                throw new ArgumentNullException("vertexData");
-            if (indexData == null)
-                throw new ArgumentNullException("indexData");
-            if (vertexOffset < 0 || numVertices <= 0 || vertexOffset + numVertices > vertexData.Length)
-                throw new ArgumentOutOfRangeException("numVertices");
-            if (primitiveCount <= 0 || indexOffset < 0 ||
-                indexOffset + VertexCount(primitiveType, primitiveCount) > indexData.Length)
-                throw new ArgumentOutOfRangeException("primitiveCount");
         }
 
-        /// <summary>Draws nothing; checks the vertices lie in vertexData.</summary>
+        /// <summary>Draws nothing.</summary>
         public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset,
                                           int primitiveCount) where T : struct
         {
-            CheckDeclaration();
-            if (vertexData == null)
-                throw new ArgumentNullException("vertexData");
-            if (primitiveCount <= 0 || vertexOffset < 0 ||
-                vertexOffset + VertexCount(primitiveType, primitiveCount) > vertexData.Length)
-                throw new ArgumentOutOfRangeException("primitiveCount");
-        }
-
-        void CheckDeclaration()
-        {
-            if (VertexDeclaration == null)
-                throw new InvalidOperationException("Set a VertexDeclaration before drawing.");
-        }
-
-        static int VertexCount(PrimitiveType primitiveType, int primitiveCount)
-        {
-            switch (primitiveType)
-            {
-                case PrimitiveType.PointList: return primitiveCount;
-                case PrimitiveType.LineList: return primitiveCount * 2;
-                case PrimitiveType.TriangleList: return primitiveCount * 3;
-                case PrimitiveType.TriangleStrip: return primitiveCount + 2;
-                default: throw new ArgumentOutOfRangeException("primitiveType");
-            }
         }
     }
 
@@ -380,24 +271,17 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class EffectParameter
     {
-        internal EffectParameter(string name)
+        internal EffectParameter()
         {
-            Name = name;
         }
 
-        public string Name { get; private set; }
-
-        /// <summary>The last value set (kept, not used).</summary>
-        internal object Value { get; private set; }
-
-        public void SetValue(float value) { Value = value; }
-        public void SetValue(int value) { Value = value; }
-        public void SetValue(bool value) { Value = value; }
-        public void SetValue(Vector2 value) { Value = value; }
-        public void SetValue(Vector3 value) { Value = value; }
-        public void SetValue(Vector4 value) { Value = value; }
-        public void SetValue(Matrix value) { Value = value; }
-        public void SetValue(Texture value) { Value = value; }
+        public void SetValue(float value) { }
+        public void SetValue(int value) { }
+        public void SetValue(Vector2 value) { }
+        public void SetValue(Vector3 value) { }
+        public void SetValue(Vector4 value) { }
+        public void SetValue(Matrix value) { }
+        public void SetValue(Texture value) { }
     }
 
     /// <summary>Any name gives a parameter: the same object for the same name.</summary>
@@ -413,12 +297,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             get
             {
-                if (name == null)
-                    throw new ArgumentNullException("name");
                 EffectParameter parameter;
                 if (!parameters.TryGetValue(name, out parameter))
                 {
-                    parameter = new EffectParameter(name);
+                    parameter = new EffectParameter();
                     parameters.Add(name, parameter);
                 }
                 return parameter;
@@ -455,11 +337,6 @@ namespace Microsoft.Xna.Framework.Graphics
             get { return passes.Count; }
         }
 
-        public EffectPass this[int index]
-        {
-            get { return passes[index]; }
-        }
-
         public IEnumerator<EffectPass> GetEnumerator()
         {
             return passes.GetEnumerator();
@@ -476,12 +353,9 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         EffectPassCollection passes = new EffectPassCollection(new EffectPass());
 
-        internal EffectTechnique(string name)
+        internal EffectTechnique()
         {
-            Name = name;
         }
-
-        public string Name { get; private set; }
 
         public EffectPassCollection Passes
         {
@@ -502,12 +376,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             get
             {
-                if (name == null)
-                    throw new ArgumentNullException("name");
                 EffectTechnique technique;
                 if (!techniques.TryGetValue(name, out technique))
                 {
-                    technique = new EffectTechnique(name);
+                    technique = new EffectTechnique();
                     techniques.Add(name, technique);
                 }
                 return technique;
@@ -521,10 +393,8 @@ namespace Microsoft.Xna.Framework.Graphics
         EffectTechniqueCollection techniques = new EffectTechniqueCollection();
         EffectTechnique currentTechnique;
 
-        internal Effect(GraphicsDevice graphicsDevice, string firstTechnique)
+        internal Effect(string firstTechnique)
         {
-            if (graphicsDevice == null)
-                throw new ArgumentNullException("graphicsDevice");
             currentTechnique = techniques[firstTechnique];
         }
 
@@ -541,12 +411,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public EffectTechnique CurrentTechnique
         {
             get { return currentTechnique; }
-            set
-            {
-                if (value == null)
-                    throw new ArgumentNullException("value");
-                currentTechnique = value;
-            }
+            set { currentTechnique = value; }
         }
 
         public void Begin()
@@ -569,7 +434,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public bool Enabled { get; set; }
         public Vector3 Direction { get; set; }
         public Vector3 DiffuseColor { get; set; }
-        public Vector3 SpecularColor { get; set; }
     }
 
     public class BasicEffect : Effect
@@ -577,7 +441,7 @@ namespace Microsoft.Xna.Framework.Graphics
         BasicDirectionalLight directionalLight0 = new BasicDirectionalLight();
 
         public BasicEffect(GraphicsDevice device, EffectPool effectPool)
-            : base(device, "BasicEffect")
+            : base("BasicEffect")
         {
             Alpha = 1f;
             World = Matrix.Identity;
@@ -722,18 +586,9 @@ namespace Microsoft.Xna.Framework.Graphics
             get { return meshes; }
         }
 
-        public ModelBone Root
-        {
-            get { return bones[0]; }
-        }
-
         /// <summary>Each bone's transform times its parents', into destinationBoneTransforms.</summary>
         public void CopyAbsoluteBoneTransformsTo(Matrix[] destinationBoneTransforms)
         {
-            if (destinationBoneTransforms == null)
-                throw new ArgumentNullException("destinationBoneTransforms");
-            if (destinationBoneTransforms.Length < bones.Count)
-                throw new ArgumentOutOfRangeException("destinationBoneTransforms");
             for (int i = 0; i < bones.Count; i++)
             {
                 ModelBone bone = bones[i];

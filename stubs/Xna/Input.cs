@@ -1,36 +1,20 @@
 // Stand-in for the XNA Framework 3.1 (see README.md): keyboard and mouse input. Keyboard.GetState
 // and Mouse.GetState report what the game window's key and mouse events have said so far (a quick
 // tap between two frames counts once); Keys are the Windows virtual-key codes. No gamepad.
-using System.Collections.Generic;
-
 namespace Microsoft.Xna.Framework.Input
 {
     public enum Keys
     {
-        None = 0,
-        Back = 8,
-        Tab = 9,
         Enter = 13,
         Escape = 27,
         Space = 32,
-        PageUp = 33,
-        PageDown = 34,
-        End = 35,
-        Home = 36,
         Left = 37,
         Up = 38,
         Right = 39,
         Down = 40,
-        Delete = 46,
-        D0 = 48, D1, D2, D3, D4, D5, D6, D7, D8, D9,
-        A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        F1 = 112, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
         LeftShift = 160,
-        RightShift = 161,
         LeftControl = 162,
-        RightControl = 163,
-        LeftAlt = 164,
-        RightAlt = 165
+        LeftAlt = 164
     }
 
     public enum ButtonState
@@ -46,21 +30,9 @@ namespace Microsoft.Xna.Framework.Input
     {
         internal ulong bits0, bits1, bits2, bits3;
 
-        public KeyboardState(params Keys[] keys)
-        {
-            bits0 = bits1 = bits2 = bits3 = 0;
-            if (keys != null)
-            {
-                foreach (Keys key in keys)
-                    Set(key, true);
-            }
-        }
-
         public bool IsKeyDown(Keys key)
         {
             int code = (int)key;
-            if (code < 0 || code > 255)
-                return false;
             ulong bit = 1UL << (code & 63);
             switch (code >> 6)
             {
@@ -76,22 +48,9 @@ namespace Microsoft.Xna.Framework.Input
             return !IsKeyDown(key);
         }
 
-        public Keys[] GetPressedKeys()
-        {
-            List<Keys> pressed = new List<Keys>();
-            for (int code = 1; code < 256; code++)
-            {
-                if (IsKeyDown((Keys)code))
-                    pressed.Add((Keys)code);
-            }
-            return pressed.ToArray();
-        }
-
         internal void Set(Keys key, bool down)
         {
             int code = (int)key;
-            if (code <= 0 || code > 255)
-                return;
             ulong bit = 1UL << (code & 63);
             switch (code >> 6)
             {
@@ -123,11 +82,6 @@ namespace Microsoft.Xna.Framework.Input
             return result;
         }
 
-        public static KeyboardState GetState(PlayerIndex playerIndex)
-        {
-            return GetState();
-        }
-
         internal static void SetKey(Keys key, bool down)
         {
             state.Set(key, down);
@@ -144,19 +98,7 @@ namespace Microsoft.Xna.Framework.Input
     public struct MouseState
     {
         int x, y, scrollWheel;
-        ButtonState left, middle, right;
-
-        public MouseState(int x, int y, int scrollWheel, ButtonState leftButton,
-                          ButtonState middleButton, ButtonState rightButton,
-                          ButtonState xButton1, ButtonState xButton2)
-        {
-            this.x = x;
-            this.y = y;
-            this.scrollWheel = scrollWheel;
-            left = leftButton;
-            middle = middleButton;
-            right = rightButton;
-        }
+        ButtonState left, right;
 
         /// <summary>Pixels from the left of the window's client area.</summary>
         public int X
@@ -180,11 +122,6 @@ namespace Microsoft.Xna.Framework.Input
             get { return left; }
         }
 
-        public ButtonState MiddleButton
-        {
-            get { return middle; }
-        }
-
         public ButtonState RightButton
         {
             get { return right; }
@@ -206,7 +143,6 @@ namespace Microsoft.Xna.Framework.Input
             switch (button)
             {
                 case 0: left = value; break;
-                case 1: middle = value; break;
                 case 2: right = value; break;
             }
         }
@@ -238,7 +174,7 @@ namespace Microsoft.Xna.Framework.Input
             state.SetPosition(x, y);
         }
 
-        /// <summary>Button 0 left, 1 middle, 2 right (others are not kept).</summary>
+        /// <summary>Button 0 left, 2 right (others are not kept).</summary>
         internal static void SetButton(int button, ButtonState value)
         {
             state.SetButton(button, value);

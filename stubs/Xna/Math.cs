@@ -1,7 +1,6 @@
 // Stand-in for the XNA Framework 3.1 (see README.md): real math with XNA's conventions.
 // Row vectors (v * M, translation in row 4), right-handed coordinates, depth 0..1.
 using System;
-using System.Globalization;
 
 namespace Microsoft.Xna.Framework
 {
@@ -10,7 +9,6 @@ namespace Microsoft.Xna.Framework
     /// </summary>
     public static class MathHelper
     {
-        public const float Pi = (float)Math.PI;
         public const float TwoPi = (float)(Math.PI * 2.0);
         public const float PiOver2 = (float)(Math.PI / 2.0);
         public const float PiOver4 = (float)(Math.PI / 4.0);
@@ -69,11 +67,6 @@ namespace Microsoft.Xna.Framework
             return (float)Math.Sqrt(X * X + Y * Y);
         }
 
-        public float LengthSquared()
-        {
-            return X * X + Y * Y;
-        }
-
         /// <summary>Scales this vector to length 1, in place.</summary>
         public void Normalize()
         {
@@ -87,34 +80,9 @@ namespace Microsoft.Xna.Framework
             return (value1 - value2).Length();
         }
 
-        public static Vector2 operator +(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.X + b.X, a.Y + b.Y);
-        }
-
         public static Vector2 operator -(Vector2 a, Vector2 b)
         {
             return new Vector2(a.X - b.X, a.Y - b.Y);
-        }
-
-        public static Vector2 operator -(Vector2 value)
-        {
-            return new Vector2(-value.X, -value.Y);
-        }
-
-        public static Vector2 operator *(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.X * b.X, a.Y * b.Y);
-        }
-
-        public static Vector2 operator *(Vector2 value, float scale)
-        {
-            return new Vector2(value.X * scale, value.Y * scale);
-        }
-
-        public static Vector2 operator *(float scale, Vector2 value)
-        {
-            return new Vector2(value.X * scale, value.Y * scale);
         }
 
         public static Vector2 operator /(Vector2 value, float divider)
@@ -146,11 +114,6 @@ namespace Microsoft.Xna.Framework
         {
             return X.GetHashCode() ^ (Y.GetHashCode() * 397);
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{X:{0} Y:{1}}}", X, Y);
-        }
     }
 
     /// <summary>
@@ -166,11 +129,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 Zero
         {
             get { return new Vector3(0f, 0f, 0f); }
-        }
-
-        public static Vector3 One
-        {
-            get { return new Vector3(1f, 1f, 1f); }
         }
 
         public static Vector3 Up
@@ -193,11 +151,6 @@ namespace Microsoft.Xna.Framework
         public float Length()
         {
             return (float)Math.Sqrt(X * X + Y * Y + Z * Z);
-        }
-
-        public float LengthSquared()
-        {
-            return X * X + Y * Y + Z * Z;
         }
 
         /// <summary>Scales this vector to length 1, in place.</summary>
@@ -232,11 +185,6 @@ namespace Microsoft.Xna.Framework
             return new Vector3(-value.X, -value.Y, -value.Z);
         }
 
-        public static float Distance(Vector3 value1, Vector3 value2)
-        {
-            return (value1 - value2).Length();
-        }
-
         public static Vector3 Lerp(Vector3 value1, Vector3 value2, float amount)
         {
             return value1 + (value2 - value1) * amount;
@@ -262,16 +210,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 operator -(Vector3 a, Vector3 b)
         {
             return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        }
-
-        public static Vector3 operator -(Vector3 value)
-        {
-            return new Vector3(-value.X, -value.Y, -value.Z);
-        }
-
-        public static Vector3 operator *(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.X * b.X, a.Y * b.Y, a.Z * b.Z);
         }
 
         public static Vector3 operator *(Vector3 value, float scale)
@@ -313,18 +251,13 @@ namespace Microsoft.Xna.Framework
         {
             return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{X:{0} Y:{1} Z:{2}}}", X, Y, Z);
-        }
     }
 
     /// <summary>
     /// A four-component vector (the game only builds them for effect parameters).
     /// </summary>
     [Serializable]
-    public struct Vector4 : IEquatable<Vector4>
+    public struct Vector4
     {
         public float X;
         public float Y;
@@ -337,26 +270,6 @@ namespace Microsoft.Xna.Framework
             Y = y;
             Z = z;
             W = w;
-        }
-
-        public bool Equals(Vector4 other)
-        {
-            return X == other.X && Y == other.Y && Z == other.Z && W == other.W;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Vector4 && Equals((Vector4)obj);
-        }
-
-        public override int GetHashCode()
-        {
-            return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919) ^ (W.GetHashCode() * 104729);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{X:{0} Y:{1} Z:{2} W:{3}}}", X, Y, Z, W);
         }
     }
 
@@ -434,12 +347,6 @@ namespace Microsoft.Xna.Framework
             set { M21 = value.X; M22 = value.Y; M23 = value.Z; }
         }
 
-        public Vector3 Down
-        {
-            get { return new Vector3(-M21, -M22, -M23); }
-            set { M21 = -value.X; M22 = -value.Y; M23 = -value.Z; }
-        }
-
         public Vector3 Backward
         {
             get { return new Vector3(M31, M32, M33); }
@@ -479,11 +386,6 @@ namespace Microsoft.Xna.Framework
         public static Matrix CreateScale(float scale)
         {
             return CreateScale(scale, scale, scale);
-        }
-
-        public static Matrix CreateScale(Vector3 scales)
-        {
-            return CreateScale(scales.X, scales.Y, scales.Z);
         }
 
         public static Matrix CreateScale(float xScale, float yScale, float zScale)
@@ -582,23 +484,6 @@ namespace Microsoft.Xna.Framework
         public static Matrix CreatePerspectiveFieldOfView(float fieldOfView, float aspectRatio,
                                                           float nearPlaneDistance, float farPlaneDistance)
         {
-            if (fieldOfView <= 0f || fieldOfView >= Math.PI)
-            {
-                throw new ArgumentOutOfRangeException("fieldOfView");
-            }
-            if (nearPlaneDistance <= 0f)
-            {
-                throw new ArgumentOutOfRangeException("nearPlaneDistance");
-            }
-            if (farPlaneDistance <= 0f)
-            {
-                throw new ArgumentOutOfRangeException("farPlaneDistance");
-            }
-            if (nearPlaneDistance >= farPlaneDistance)
-            {
-                throw new ArgumentOutOfRangeException("nearPlaneDistance");
-            }
-
             float yScale = 1f / (float)Math.Tan(fieldOfView * 0.5f);
             float xScale = yScale / aspectRatio;
             float depth = nearPlaneDistance - farPlaneDistance;
@@ -667,21 +552,13 @@ namespace Microsoft.Xna.Framework
                 ^ (Translation.GetHashCode() * 101)
                 ^ M14.GetHashCode() ^ M24.GetHashCode() ^ M34.GetHashCode() ^ M44.GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture,
-                "{{ {{M11:{0} M12:{1} M13:{2} M14:{3}}} {{M21:{4} M22:{5} M23:{6} M24:{7}}} " +
-                "{{M31:{8} M32:{9} M33:{10} M34:{11}}} {{M41:{12} M42:{13} M43:{14} M44:{15}}} }}",
-                M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, M41, M42, M43, M44);
-        }
     }
 
     /// <summary>
     /// An integer rectangle in screen pixels, y downwards.
     /// </summary>
     [Serializable]
-    public struct Rectangle : IEquatable<Rectangle>
+    public struct Rectangle
     {
         public int X;
         public int Y;
@@ -694,63 +571,6 @@ namespace Microsoft.Xna.Framework
             Y = y;
             Width = width;
             Height = height;
-        }
-
-        public int Left
-        {
-            get { return X; }
-        }
-
-        public int Right
-        {
-            get { return X + Width; }
-        }
-
-        public int Top
-        {
-            get { return Y; }
-        }
-
-        public int Bottom
-        {
-            get { return Y + Height; }
-        }
-
-        /// <summary>True when the pixel lies inside; Right and Bottom are outside.</summary>
-        public bool Contains(int x, int y)
-        {
-            return x >= X && x < X + Width && y >= Y && y < Y + Height;
-        }
-
-        public static bool operator ==(Rectangle a, Rectangle b)
-        {
-            return a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
-        }
-
-        public static bool operator !=(Rectangle a, Rectangle b)
-        {
-            return !(a == b);
-        }
-
-        public bool Equals(Rectangle other)
-        {
-            return this == other;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Rectangle && this == (Rectangle)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return X ^ (Y * 397) ^ (Width * 7919) ^ (Height * 104729);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.CurrentCulture, "{{X:{0} Y:{1} Width:{2} Height:{3}}}",
-                                 X, Y, Width, Height);
         }
     }
 }
