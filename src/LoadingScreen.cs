@@ -21,8 +21,7 @@ namespace SaveUs
 
         #region Initialization
 
-        private LoadingScreen(ScreenManager screenManager, bool loadingIsSlow,
-                              GameScreen[] screensToLoad)
+        private LoadingScreen(bool loadingIsSlow, GameScreen[] screensToLoad)
         {
             this.loadingIsSlow = loadingIsSlow;
             this.screensToLoad = screensToLoad;
@@ -40,8 +39,7 @@ namespace SaveUs
             foreach (GameScreen screen in screenManager.GetScreens())
                 screen.ExitScreen();
 
-            LoadingScreen loadingScreen = new LoadingScreen(screenManager, loadingIsSlow,
-                                                            screensToLoad);
+            LoadingScreen loadingScreen = new LoadingScreen(loadingIsSlow, screensToLoad);
 
             screenManager.AddScreen(loadingScreen, controllingPlayer);
         }
