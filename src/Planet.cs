@@ -167,6 +167,7 @@ namespace SaveUs
                     float angle = Vector3.Dot(pos[1], new Vector3(0, 1, 0));
                     angle = (float)Math.Acos(angle);
                     Vector3 axis = Vector3.Cross(pos[1], new Vector3(0, 1, 0));
+                    axis.Normalize();
                     Matrix rotation = Matrix.CreateFromAxisAngle(axis, angle);
 
                     // ball returns [point on the base sphere, unit outward direction]. Raising the
@@ -409,7 +410,8 @@ namespace SaveUs
         /// <summary>
         /// Each land field becomes a four-vertex quad in its own picking colour, taken from a
         /// SceneObject named "field" + x + "," + y. Vertex order is (x,y), (x+1,y), (x,y+1),
-        /// (x+1,y+1). setUpPickingIndices depends on that order.
+        /// (x+1,y+1). setUpPickingIndices depends on that order. x + 1 wraps round the ring as the
+        /// terrain's closing quads do, and y + 1 stops at the last row, which has no row below it.
         /// </summary>
         private void setUpPickingVertices()
         {
@@ -431,17 +433,19 @@ namespace SaveUs
                         if (heightData[x, y] >= 6)
                             fields[x, y] = true;
                         clr = new Color(obj.PickingColor);
-                        
+                        int nextX = (x + 1) % terrainWidth;
+                        int nextY = Math.Min(y + 1, terrainHeight - 1);
+
                         pickingVertices1[lastIndex].Position = vertices[x + y * terrainWidth].Position;
                         pickingVertices1[lastIndex++].Color = clr;
 
-                        pickingVertices1[lastIndex].Position = vertices[(x + 1) + y * terrainWidth].Position;
+                        pickingVertices1[lastIndex].Position = vertices[nextX + y * terrainWidth].Position;
                         pickingVertices1[lastIndex++].Color = clr;
 
-                        pickingVertices1[lastIndex].Position = vertices[x + (y + 1) * terrainWidth].Position;
+                        pickingVertices1[lastIndex].Position = vertices[x + nextY * terrainWidth].Position;
                         pickingVertices1[lastIndex++].Color = clr;
 
-                        pickingVertices1[lastIndex].Position = vertices[(x + 1) + (y + 1) * terrainWidth].Position;
+                        pickingVertices1[lastIndex].Position = vertices[nextX + nextY * terrainWidth].Position;
                         pickingVertices1[lastIndex++].Color = clr;
                     }
                 }
@@ -477,13 +481,15 @@ namespace SaveUs
                             // This records the first of the field's four vertices so
                             // setPolutionToOneField can recolour the field in place. -1 marks sea.
                             polutionLookUptable[x, y] = lastIndex;
+                            int nextX = (x + 1) % terrainWidth;
+                            int nextY = Math.Min(y + 1, terrainHeight - 1);
                             polutionVertices1[lastIndex].Position = vertices[x + y * terrainWidth].Position;
                             polutionVertices1[lastIndex++].Color = clr;
-                            polutionVertices1[lastIndex].Position = vertices[(x + 1) + y * terrainWidth].Position;
+                            polutionVertices1[lastIndex].Position = vertices[nextX + y * terrainWidth].Position;
                             polutionVertices1[lastIndex++].Color = clr;
-                            polutionVertices1[lastIndex].Position = vertices[x + (y + 1) * terrainWidth].Position;
+                            polutionVertices1[lastIndex].Position = vertices[x + nextY * terrainWidth].Position;
                             polutionVertices1[lastIndex++].Color = clr;
-                            polutionVertices1[lastIndex].Position = vertices[(x + 1) + (y + 1) * terrainWidth].Position;
+                            polutionVertices1[lastIndex].Position = vertices[nextX + nextY * terrainWidth].Position;
                             polutionVertices1[lastIndex++].Color = clr;
                     }
                     else
@@ -566,13 +572,12 @@ namespace SaveUs
 
         /// <summary>
         /// Each row of cells also gets one extra quad that joins its last column back to its first,
-        /// closing the ring around the sphere. The array is sized (terrainWidth - 1) *
-        /// terrainHeight * 6. The loops fill (terrainHeight - 1) * terrainWidth * 6 entries, and
-        /// the rest stay 0.
+        /// closing the ring around the sphere. The array is sized to the (terrainHeight - 1) *
+        /// terrainWidth * 6 entries that the loops fill.
         /// </summary>
         private void SetUpIndices()
         {
-            indices = new int[(terrainWidth - 1) *terrainHeight * 6];
+            indices = new int[terrainWidth * (terrainHeight - 1) * 6];
             int counter = 0;
             for (int y = 0; y < terrainHeight - 1; y++){
                 int first_vertex=0;
@@ -698,9 +703,9 @@ namespace SaveUs
 
             int x0 = (int)Math.Floor(x);
             int y0 = (int)Math.Floor(y);
-            // The cell is wrapped to the range 0 to size - 2, so that x0 + 1 and y0 + 1 stay
-            // inside the array.
-            x0 = x0 % (TerrainWidth - 1);
+            // x wraps round the ring, so the cell after the last column is column 0. y0 is kept
+            // within 0 to height - 2, so that y0 + 1 stays inside the array.
+            x0 = x0 % TerrainWidth;
             y0 = y0 % (TerrainHeight - 1);
             if (x0 < 0) x0 = 0;
             if (y0 < 0) y0 = 0;
@@ -711,14 +716,14 @@ namespace SaveUs
             if (deltaX > deltaY)
             {
                 v1 = interpolate(y0, y, 1 / deltaX);
-                v2 = interpolate(heightData[x0 + 1, y0], heightData[x0 + 1, y0 + 1], v1 - y0);
+                v2 = interpolate(heightData[(x0 + 1) % TerrainWidth, y0], heightData[(x0 + 1) % TerrainWidth, y0 + 1], v1 - y0);
                 delta1 = (float)Math.Sqrt(deltaX * deltaX + deltaY * deltaY) / (float)Math.Sqrt(1 + (v1 - y0) * (v1 - y0));
                 return interpolate(heightData[x0, y0], v2, delta1);
             }
             else
             {
                 v1 = interpolate(x0, x, 1 / deltaY);
-                v2 = interpolate(heightData[x0, y0 + 1], heightData[x0 + 1, y0 + 1], v1 - x0);
+                v2 = interpolate(heightData[x0, y0 + 1], heightData[(x0 + 1) % TerrainWidth, y0 + 1], v1 - x0);
                 delta1 = (float)Math.Sqrt(deltaX * deltaX + deltaY * deltaY) / (float)Math.Sqrt((v1 - x0) * (v1 - x0) + 1);
                 return interpolate(heightData[x0, y0], v2, delta1);
             }
@@ -833,6 +838,7 @@ namespace SaveUs
                 pass.End();
             }
             theEffect.End();
+            theEffect.Dispose();
 
 
 
@@ -935,6 +941,7 @@ namespace SaveUs
                 pass.End();
             }
             theEffect.End();
+            theEffect.Dispose();
 
 
 
@@ -983,6 +990,7 @@ namespace SaveUs
                 pass.End();
             }
             theEffect.End();
+            theEffect.Dispose();
 
         }
 

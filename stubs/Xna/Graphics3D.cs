@@ -387,7 +387,7 @@ namespace Microsoft.Xna.Framework.Graphics
         }
     }
 
-    public class Effect
+    public class Effect : IDisposable
     {
         EffectParameterCollection parameters = new EffectParameterCollection();
         EffectTechniqueCollection techniques = new EffectTechniqueCollection();
@@ -419,6 +419,11 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public void End()
+        {
+        }
+
+        /// <summary>The stand-in's effect holds no device resource, so there is nothing to release.</summary>
+        public void Dispose()
         {
         }
     }
