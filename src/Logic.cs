@@ -366,7 +366,7 @@ namespace SaveUs
                                        }
                                        else
                                        {
-                                           if (randomY < 92 && toxicModel.movement.Y > 0)
+                                           if (randomYGo < 92 && toxicModel.movement.Y > 0)
                                            {//pohyb X-  - hore
                                                toxicModel.movement.X = 0;
                                                toxicModel.movement.Y = -1;

@@ -68,15 +68,16 @@ namespace SaveUs
         public float X
         {
             // Reading X also folds the stored value back into the terrain width, so a creature
-            // that walks off one edge wraps around. A negative x stays negative after %.
-            get { return x = x % planet.TerrainWidth; }
+            // that walks off one edge wraps around. Adding the width before the second % wraps a
+            // negative x to the far edge as well.
+            get { return x = (x % planet.TerrainWidth + planet.TerrainWidth) % planet.TerrainWidth; }
             set { x = value; }
         }
 
         public float Y
         {
             // Reading Y folds the stored value into the terrain height in the same way as X.
-            get { return y = y % planet.TerrainHeight; }
+            get { return y = (y % planet.TerrainHeight + planet.TerrainHeight) % planet.TerrainHeight; }
             set { y = value; }
         }
 
@@ -144,10 +145,8 @@ namespace SaveUs
         }
         private int randomNumber(int min, int max)
         {
-            // Each call seeds a new Random from the clock, so creatures created in the same tick
-            // can get the same health.
-            Random random = new Random();
-            return random.Next(min, max);
+            // The shared Random, so creatures created in the same tick still get different health.
+            return GameplayScreen.rand.Next(min, max);
         }
         public void setPosition(float x, float y)
         {
@@ -242,7 +241,7 @@ namespace SaveUs
             // stored as 4.
             if (bobek)
             {
-                Random r = new Random();
+                Random r = GameplayScreen.rand;
                 int xx = (int)(x + 1 - r.Next(3));
                 int yy = (int)(y + 1 - r.Next(3));
                 int p = planet.getPolutionInOnField(xx, yy) + 3;
