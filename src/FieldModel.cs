@@ -101,6 +101,8 @@ namespace SaveUs
             if (age >= maxAge || food <= 0)
             {
                 planet.farms.Remove(this);
+                game.Components.Remove(rainParticles);
+                game.Components.Remove(cloudParticles);
                 return true;
             }
             return false;
@@ -109,8 +111,10 @@ namespace SaveUs
         public void waterField()
         {
             food = maxFood;
-            // Every call builds and registers a fresh pair of particle systems, so repeated
-            // watering adds more components.
+            // Every call builds and registers a fresh pair of particle systems, in place of any
+            // pair that still rains.
+            game.Components.Remove(rainParticles);
+            game.Components.Remove(cloudParticles);
             rainParticles = new RainParticleSystem(game, content, normal);
             cloudParticles = new CloudParticleSystem(game, content, new Vector3(0f, 0f, 0f));
             // A higher DrawOrder is drawn later, so clouds (600) render over rain (200).
@@ -155,6 +159,8 @@ namespace SaveUs
                 else
                 {
                     rainTimeout = RAIN_TIMEOUT;
+                    game.Components.Remove(rainParticles);
+                    game.Components.Remove(cloudParticles);
                     rainParticles = null;
                     cloudParticles = null;
                 }

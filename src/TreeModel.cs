@@ -121,7 +121,14 @@ namespace SaveUs
             if (ageOfDeath <= 0)
             {
                 if (health <= 0 || age >= maxAge)
+                {
+                    // The tree goes, and its particle systems leave the game with it.
+                    game.Components.Remove(fireParticles);
+                    game.Components.Remove(smokePlumeParticles);
+                    game.Components.Remove(rainParticles);
+                    game.Components.Remove(cloudParticles);
                     return true;
+                }
                 if (burning) health -= 7;
             }
             else
@@ -211,9 +218,13 @@ namespace SaveUs
             // Watering puts out the fire and restores full health.
             health = maxHealth;
             //destroy fire if on fire
+            game.Components.Remove(fireParticles);
+            game.Components.Remove(smokePlumeParticles);
             fireParticles = null;
             smokePlumeParticles = null;
-            //start rain and clouds
+            //start rain and clouds, in place of any that still run
+            game.Components.Remove(rainParticles);
+            game.Components.Remove(cloudParticles);
             rainParticles = new RainParticleSystem(game, content, normal);
             cloudParticles = new CloudParticleSystem(game, content, new Vector3(0, 0, 0));
             // Clouds (600) draw after fire (500), and both draw after rain and smoke (200). A
@@ -228,7 +239,9 @@ namespace SaveUs
         public void burnTree()
         {
             burning = true;
-            //initalize fire particles and smoke
+            //initalize fire particles and smoke, in place of any that still burn
+            game.Components.Remove(fireParticles);
+            game.Components.Remove(smokePlumeParticles);
             fireParticles = new FireParticleSystem(game, content, normal);
             smokePlumeParticles = new SmokePlumeParticleSystem(game, content, normal);
             smokePlumeParticles.DrawOrder = 200;
@@ -261,9 +274,10 @@ namespace SaveUs
             float z = (float)Math.Sin(angle) * 5;
             Vector3 item = new Vector3(x, 1, z);
             pos = Vector3.Transform(pos, Matrix.CreateRotationZ(MathHelper.ToRadians(90)));
-            // The cloud point sits 30 units out along the rotated normal's opposite. That is
-            // farther from the tree than the fire's 7.
+            // The cloud point sits 30 units out along the rotated normal's opposite, farther from
+            // the tree than the fire's 7, moved by the random offset on a circle of radius 5.
             pos -= normal*30f;
+            pos += item;
             return pos;
         }
 
@@ -279,9 +293,9 @@ namespace SaveUs
             {
                 updateRain();
                 // Rain runs for 120 draw calls after watering. After that the rain and cloud
-                // references are dropped and the timer is reset.
+                // systems leave the game's components and the timer is reset.
                 if (rainTimeout > 0) rainTimeout--;
-                else { rainTimeout = RAIN_TIMEOUT; rainParticles = null; cloudParticles = null; }
+                else { rainTimeout = RAIN_TIMEOUT; game.Components.Remove(rainParticles); game.Components.Remove(cloudParticles); rainParticles = null; cloudParticles = null; }
             }
 
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -218,6 +220,34 @@ namespace SaveUs.Tests
         }
 
         [Fact]
+        public void APlanetBuildsFromATallMapWithLandToItsEdgesAndJoinsItsSeam()
+        {
+            // 8 by 16, land everywhere (height 6), column 1 higher (height 10).
+            using (System.Drawing.Bitmap map = new System.Drawing.Bitmap(8, 16))
+            {
+                for (int x = 0; x < 8; x++)
+                    for (int y = 0; y < 16; y++)
+                        map.SetPixel(x, y, System.Drawing.Color.FromArgb(0, x == 1 ? 150 : 90, 0));
+                map.Save(Path.Combine(Environment.CurrentDirectory, "tall.png"));
+            }
+            Texture2D heightMap = new ContentManager(game.Services, Environment.CurrentDirectory).Load<Texture2D>("tall");
+            bool[,] tallFields = new bool[8, 16];
+
+            Planet tall = new Planet(game.GraphicsDevice, heightMap, null, null, ref tallFields, null, null, null, null);
+
+            Assert.True(tallFields[7, 15]);
+            tall.setPolutionToOneField(7, 15, 3);
+            Assert.Equal(3, tall.getPolutionInOnField(7, 15));
+            // Between the last column and column 0, both at height 6.
+            Assert.Equal(6f, tall.interpolateHeightData(7.5f, 3.25f), 3);
+
+            // Each water vertex carries a pure rotation: its rows are unit vectors.
+            Planet.VertexPositionTextureRotation[] water = (Planet.VertexPositionTextureRotation[])typeof(Planet)
+                .GetMethod("CreateWaterVertices", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tall, null);
+            Assert.All(water, vertex => Assert.Equal(1f, vertex.row1.Length(), 3));
+        }
+
+        [Fact]
         public void ToxicsDieOnTheSeaAndWhenTheirHealthRunsOut()
         {
             ClearToxics();
@@ -358,6 +388,7 @@ namespace SaveUs.Tests
                 ticks++;
 
             Assert.Equal(86, ticks);
+            Assert.Empty(game.Components.OfType<ParticleSystem>());
         }
 
         [Fact]
@@ -385,6 +416,12 @@ namespace SaveUs.Tests
             GameplayScreen.rand = new Random(1);
             logic.updateMovementLogic();
             Assert.True(walker.movement.X == 1 / 1.005f || walker.movement.X == 0);
+
+            // A step back past the zero edge comes out at the far edge.
+            ToxicModel wrapping = AddToxic(0.1f, 0.1f, new Vector2(-1, -1));
+            wrapping.updateMovement();
+            Assert.Equal(63.9f, wrapping.X, 3);
+            Assert.Equal(63.9f, wrapping.Y, 3);
         }
     }
 }

@@ -53,6 +53,7 @@ namespace SaveUs.Tests
 
             level.ClickObject(tree, true);
             level.ClickObject(farm, true);
+            level.ClickObject(farm, true);
             level.ClickObject(tree, false);
             game.Run(1, 1 / 60.0);
 
@@ -63,11 +64,16 @@ namespace SaveUs.Tests
             Assert.Single(systems.OfType<SmokePlumeParticleSystem>());
             Assert.All(systems, system => Assert.True(LiveParticles(system) > 0));
 
-            // The rain stops after 120 draws and its last drops retire after their duration.
-            game.Run(6.5, 1 / 60.0);
-            Assert.All(systems.Where(system => system is RainParticleSystem || system is CloudParticleSystem),
-                       system => Assert.Equal(0, LiveParticles(system)));
+            // The rain stops after 120 draws and its systems leave the game; the fire burns on.
+            game.Run(2.5, 1 / 60.0);
+            Assert.Equal(new[] { typeof(FireParticleSystem), typeof(SmokePlumeParticleSystem) },
+                         game.Components.OfType<ParticleSystem>().Select(system => system.GetType()).OrderBy(t => t.Name));
             Assert.True(LiveParticles(systems.OfType<FireParticleSystem>().Single()) > 0);
+
+            // Watering puts the fire out.
+            level.ClickObject(tree, true);
+            Assert.Empty(game.Components.OfType<FireParticleSystem>());
+            Assert.Empty(game.Components.OfType<SmokePlumeParticleSystem>());
         }
 
         [Fact]
