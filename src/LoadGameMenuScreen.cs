@@ -11,10 +11,10 @@ namespace SaveUs
     class LoadGameMenuScreen : MenuScreen
     {
         #region Initialization
-        MenuEntry slot1MenuEntry;
-        MenuEntry slot2MenuEntry;
-        MenuEntry slot3MenuEntry;
-        MenuEntry slot4MenuEntry;
+        MenuEntry level1MenuEntry;
+        MenuEntry level2MenuEntry;
+        MenuEntry level3MenuEntry;
+        MenuEntry level4MenuEntry;
 
         /// <summary>
         /// Constructs the level selection menu.
@@ -24,29 +24,29 @@ namespace SaveUs
         {
 
             // Create our menu entries.
-            slot1MenuEntry = new MenuEntry("Level 1");
-            slot1MenuEntry.Selected += slot1MenuEntrySelected;
-            MenuEntries.Add(slot1MenuEntry);
+            level1MenuEntry = new MenuEntry("Level 1");
+            level1MenuEntry.Selected += level1MenuEntrySelected;
+            MenuEntries.Add(level1MenuEntry);
 
             // SaveUsSettings must be loaded before this screen is built, or .level throws. Nesting
             // unlocks levels in order: level 3 shows entries 1, 2 and 3. Level 1 is always listed.
             if(SaveUs.Settings.SaveUsSettings.level >= 2) 
             {
-                slot2MenuEntry = new MenuEntry("Level 2");
-                slot2MenuEntry.Selected += slot2MenuEntrySelected;
-                MenuEntries.Add(slot2MenuEntry);
+                level2MenuEntry = new MenuEntry("Level 2");
+                level2MenuEntry.Selected += level2MenuEntrySelected;
+                MenuEntries.Add(level2MenuEntry);
             
                 if(SaveUs.Settings.SaveUsSettings.level >= 3)
                 {
-                    slot3MenuEntry = new MenuEntry("Level 3");
-                    slot3MenuEntry.Selected += slot3MenuEntrySelected;
-                    MenuEntries.Add(slot3MenuEntry);
+                    level3MenuEntry = new MenuEntry("Level 3");
+                    level3MenuEntry.Selected += level3MenuEntrySelected;
+                    MenuEntries.Add(level3MenuEntry);
                 
                     if(SaveUs.Settings.SaveUsSettings.level >= 4)
                     {
-                        slot4MenuEntry = new MenuEntry("Level 4");
-                        slot4MenuEntry.Selected += slot4MenuEntrySelected;
-                        MenuEntries.Add(slot4MenuEntry);
+                        level4MenuEntry = new MenuEntry("Level 4");
+                        level4MenuEntry.Selected += level4MenuEntrySelected;
+                        MenuEntries.Add(level4MenuEntry);
                     }
                 }
             }
@@ -79,7 +79,7 @@ namespace SaveUs
         /// <summary>
         /// Event handler for when the Level 1 menu entry is selected.
         /// </summary>
-        void slot1MenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void level1MenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             // ControllingPlayer.Value throws if the screen was added without a controlling player.
             // The pause menu passes one.
@@ -87,17 +87,17 @@ namespace SaveUs
 
         }
 
-        void slot2MenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void level2MenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             LoadingScreen.Load(ScreenManager, true, ControllingPlayer.Value, new GameplayScreen(2));
         }
 
-        void slot3MenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void level3MenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             LoadingScreen.Load(ScreenManager, true, ControllingPlayer.Value, new GameplayScreen(3));
         }
 
-        void slot4MenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void level4MenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             LoadingScreen.Load(ScreenManager, true, ControllingPlayer.Value, new GameplayScreen(4));
         }

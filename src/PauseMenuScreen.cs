@@ -30,21 +30,21 @@ namespace SaveUs
             // the top.
             MenuEntry newGameMenuEntry = new MenuEntry("New Game");
             MenuEntry loadGameMenuEntry = new MenuEntry("Choose Level");
-            MenuEntry SettingsMenuEntry = new MenuEntry("Settings");
+            MenuEntry settingsMenuEntry = new MenuEntry("Settings");
             MenuEntry quitGameMenuEntry = new MenuEntry("Quit Game");
 
             // Hook up menu event handlers.
             resumeGameMenuEntry.Selected += OnCancel;
             newGameMenuEntry.Selected += NewGameMenuEntrySelected;
             loadGameMenuEntry.Selected += LoadGameMenuEntrySelected;
-            SettingsMenuEntry.Selected += SettingsMenuEntrySelected;
+            settingsMenuEntry.Selected += SettingsMenuEntrySelected;
             quitGameMenuEntry.Selected += QuitGameMenuEntrySelected;
 
             // Add entries to the menu.
             MenuEntries.Add(resumeGameMenuEntry);
             MenuEntries.Add(newGameMenuEntry);
             MenuEntries.Add(loadGameMenuEntry);
-            MenuEntries.Add(SettingsMenuEntry);
+            MenuEntries.Add(settingsMenuEntry);
             MenuEntries.Add(quitGameMenuEntry);
         }
 

@@ -34,8 +34,7 @@ namespace SaveUs
             // The leading newlines push Back visually below the toggle.
             MenuEntry back = new MenuEntry("\n\n\n\nBack");
 
-            // Despite its name, this handler toggles the mouse-wheel setting.
-            mouseWheelMenuEntry.Selected += SoundEffectsMenuEntrySelected;
+            mouseWheelMenuEntry.Selected += MouseWheelMenuEntrySelected;
 
             // Hook up menu event handlers.
             back.Selected += OnCancel;
@@ -49,7 +48,7 @@ namespace SaveUs
         {
             mouseWheelMenuEntry.Text = "\nMouse Wheel Inverse: " + (mouseWheel ? "on" : "off");
         }
-        void SoundEffectsMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        void MouseWheelMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {
             mouseWheel = !mouseWheel;
 
