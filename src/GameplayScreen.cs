@@ -330,7 +330,7 @@ namespace SaveUs
             else if (picked.model is ToxicModel)
             {
                 if (left)
-                    ((ToxicModel)picked.model).waterTree();
+                    ((ToxicModel)picked.model).waterToxic();
             }
         }
 

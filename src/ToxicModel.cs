@@ -7,10 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna; 
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
-using Microsoft.Xna.Framework.Graphics;
 
 using SaveUs.Models;
 
@@ -56,7 +53,7 @@ namespace SaveUs
         private int health;
         private int hungry;
 
-        private int TreeCountdown;
+        private int treeCountdown;
         private int farmCountdown;
 
         public int SexAvailable
@@ -103,11 +100,11 @@ namespace SaveUs
             set { skills = value; }
         }
         
-        public ToxicModel(float scale, float x, float y, ref Planet pl, Vector2 movement, Game Game, ContentManager content)
+        public ToxicModel(float scale, float x, float y, ref Planet pl, Vector2 movement, Game game, ContentManager content)
         {
-            game = Game;
+            this.game = game;
             this.content = content;
-            TreeCountdown = GameplayScreen.rand.Next(treeCDmin, treeCDmax);
+            treeCountdown = GameplayScreen.rand.Next(treeCDmin, treeCDmax);
             farmCountdown = GameplayScreen.rand.Next(farmCDmin, farmCDmax);
 
             skills[0] = false;
@@ -214,8 +211,8 @@ namespace SaveUs
                     Vector2 fm = new Vector2(f.x, f.y);
                     if (Vector2.Distance(pos, fm) < foodAccesibility)
                     {
-                        int foo = f.Food;
-                        if (foo >= hungry)
+                        int food = f.Food;
+                        if (food >= hungry)
                         {
                             f.Food -= hungry;
                             // The farm ages by the amount eaten.
@@ -225,7 +222,7 @@ namespace SaveUs
                         }
                         else
                         {
-                            hungry -= foo;
+                            hungry -= food;
                             f.Food = 0;
                         }
                     }
@@ -276,11 +273,11 @@ namespace SaveUs
             {
                 // When the cooldown has run out but pollution is too low, the countdown stays at
                 // zero and planting is retried on every call.
-                if (TreeCountdown <= 0)
+                if (treeCountdown <= 0)
                 {
                     if (planet.getPolutionInOnField((int)x, (int)y) > 7)
                     {
-                        this.TreeCountdown = GameplayScreen.rand.Next(treeCDmin, treeCDmax);
+                        this.treeCountdown = GameplayScreen.rand.Next(treeCDmin, treeCDmax);
                         TreeModel newTree = new TreeModel(0.001f, x, y, ref planet, game, content);
                         // The scene object key is built from integer coordinates, so two trees
                         // planted in the same cell get the same name.
@@ -289,7 +286,7 @@ namespace SaveUs
                 }
                 else
                 {
-                    this.TreeCountdown--;
+                    this.treeCountdown--;
                 }
             }
             return null;
@@ -308,7 +305,7 @@ namespace SaveUs
                     if (this.hungry > 5)
                     {
                         this.farmCountdown = GameplayScreen.rand.Next(farmCDmin, farmCDmax);
-                        FieldModel newFarm = new FieldModel((float)1.5, x, y, ref planet, game, content);
+                        FieldModel newFarm = new FieldModel(1.5f, x, y, ref planet, game, content);
                         return new SceneObject(newFarm, "pole" + (int)x + "," + (int)y);
                     }
                 }
@@ -350,7 +347,7 @@ namespace SaveUs
                 }
             }
         }
-        public void waterTree()
+        public void waterToxic()
         {
             // Restores health to the maximum of 675.
             health = maxHealth;
@@ -401,15 +398,6 @@ namespace SaveUs
 
         public void draw(Matrix viewMatrix, Matrix projectionMatrix, Vector3 sunDirection)
         {
-            Vector3 T = planet.getPositionFromRelative(x, y);
-            Vector3 N = planet.getNormalFromRelative(x, y);
-            Vector3 up = new Vector3(0, -1, 0);
-            N.Normalize();
-            float cos = Vector3.Dot(up, N);
-            cos = Vector3.Dot(up, N);
-            Vector3 axis = Vector3.Cross(up, N);
-            double angle = Math.Acos(cos);
-            axis.Normalize();
             // The 180° X flip and the 90° Z turn must surround WorldMatrix in this order.
             // drawForPicking uses the same product, so picks line up with what is drawn.
             Matrix world = Matrix.CreateScale(scale) * Matrix.CreateRotationX(MathHelper.ToRadians(180)) * WorldMatrix(x, y, 0) * Matrix.CreateRotationZ(MathHelper.ToRadians(90));
@@ -516,14 +504,6 @@ namespace SaveUs
         /// </summary>
         public void drawForPicking(Matrix viewMatrix, Matrix projectionMatrix, Vector3 PickingColor)
         {
-            Vector3 T = planet.getPositionFromRelative(x, y);
-            Vector3 N = planet.getNormalFromRelative(x, y);
-            Vector3 up = new Vector3(0, -1, 0);
-            N.Normalize();
-            float cos = Vector3.Dot(up, N);
-            Vector3 axis = Vector3.Cross(up, N);
-            double angle = Math.Acos(cos);
-            axis.Normalize();
             Matrix world = Matrix.CreateScale(scale) * Matrix.CreateRotationX(MathHelper.ToRadians(180)) * WorldMatrix(x, y, 0) * Matrix.CreateRotationZ(MathHelper.ToRadians(90));
             
             Matrix[] transforms = new Matrix[modelPick.Bones.Count];
