@@ -50,9 +50,9 @@ namespace SaveUs
         /// </summary>
         private int food = maxFood;
 
-        public FieldModel(float scale, float x, float y, ref Planet pl, Game Game, Microsoft.Xna.Framework.Content.ContentManager content)
+        public FieldModel(float scale, float x, float y, ref Planet pl, Game game, ContentManager content)
         {
-            game = Game;
+            this.game = game;
             this.content = content;
             this.scale = scale;
             this.x = x;
@@ -77,7 +77,7 @@ namespace SaveUs
                 toxicPosition = new Vector2(toxic.X, toxic.Y);
                 // The distance is measured in the planet's relative (x, y) coordinates, not world
                 // units. A toxic at exactly 5 is not taught.
-                if (Vector2.Distance(toxicPosition, fieldPosition) < 5f)
+                if (Vector2.Distance(toxicPosition, fieldPosition) < FARM_EDUCATION)
                 {
                     toxic.Skills[1] = true;
                 }

@@ -55,9 +55,9 @@ namespace SaveUs
         Vector3 normal;
         int rainTimeout;
 
-        public TreeModel(float scale, float x, float y, ref Planet pl, Game Game, ContentManager content)
+        public TreeModel(float scale, float x, float y, ref Planet pl, Game game, ContentManager content)
         {
-            game = Game;
+            this.game = game;
             this.content = content;
 
             this.scale = 0.1f;
@@ -229,7 +229,7 @@ namespace SaveUs
             cloudParticles = new CloudParticleSystem(game, content, new Vector3(0, 0, 0));
             // Clouds (600) draw after fire (500), and both draw after rain and smoke (200). A
             // higher DrawOrder draws later.
-            cloudParticles.DrawOrder = maxHealth;
+            cloudParticles.DrawOrder = 600;
             rainParticles.DrawOrder = 200;
             game.Components.Add(rainParticles);
             game.Components.Add(cloudParticles);
