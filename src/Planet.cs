@@ -91,8 +91,8 @@ namespace SaveUs
         /// </summary>
         public Planet(GraphicsDevice graphics, 
                     Texture2D heightMap,
-                    Texture2D grss,
-                    Texture2D wtr,
+                    Texture2D grassTexture,
+                    Texture2D waterTexture,
                     ref bool[,] fields,
                     Model skyBoxMod,
                     TextureCube skyBoxCube,
@@ -104,9 +104,9 @@ namespace SaveUs
             this.fields = fields;
             device = graphics;
 
-            grass = grss;
+            grass = grassTexture;
 
-            water = wtr;
+            water = waterTexture;
             waterBumps = bumpMap;
 
             skyboxReflectionModel = skyBoxMod;
@@ -227,7 +227,6 @@ namespace SaveUs
         {
             for (int i = 0; i < seaVertices.Length; i++)
             {
-                seaVertices[i].Normal = new Vector3(0, 0, 0);
                 seaVertices[i].Normal = Vector3.Zero;
             }
 
@@ -539,7 +538,6 @@ namespace SaveUs
         {
             for (int i = 0; i < vertices.Length; i++)
             {
-                vertices[i].Normal = new Vector3(0, 0, 0);
                 vertices[i].Normal = Vector3.Zero;
             }
 
@@ -832,7 +830,7 @@ namespace SaveUs
 
                 device.Indices = planetIndexBuffer;
                 device.Vertices[0].SetSource(planetVertexBuffer, 0, VertexPositionNormalTexture.SizeInBytes);
-                device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, planetVertexBufLength, 00, planetIndicesBufLength / 3);
+                device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, planetVertexBufLength, 0, planetIndicesBufLength / 3);
 
 
                 pass.End();
@@ -969,7 +967,7 @@ namespace SaveUs
                 device.VertexDeclaration = myPickingVertexDeclaration;
                 device.Indices = pickingIndexBuffer;
                 device.Vertices[0].SetSource(pickingVertexBuffer, 0, VertexPositionColor.SizeInBytes);
-                device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, pickingVertexBufLength, 00, pickingIndicesBufLength / 3);
+                device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, pickingVertexBufLength, 0, pickingIndicesBufLength / 3);
                 pass.End();
             }
             theEffect.End();

@@ -230,7 +230,7 @@ namespace SaveUs
 
                 // These two screen types get the background picture drawn first. The rectangle is
                 // a fixed 1024 by 768 and does not follow the viewport size.
-                if (screen as LoadGameMenuScreen != null || screen as SettingsMenuScreen != null)
+                if (screen is LoadGameMenuScreen || screen is SettingsMenuScreen)
                 {
                     spriteBatch.Begin();
                     spriteBatch.Draw(backgroundTexture, new Rectangle(0, 0, 1024, 768), Color.White);
