@@ -710,7 +710,7 @@ namespace SaveUs
             float deltaX=x-x0;
             float deltaY=y-y0;
             
-            float v1, v2, delta1, delta2;
+            float v1, v2, delta1;
             if (deltaX > deltaY)
             {
                 v1 = interpolate(y0, y, 1 / deltaX);
