@@ -32,12 +32,12 @@ namespace SaveUs
        /// </summary>
        private float probability = 1.005f;
 
-       public Logic(ref List<SceneObject> objects, ref bool[,] fields, ref Planet pl, Game g, ContentManager content)
+       public Logic(ref List<SceneObject> objects, ref bool[,] fields, ref Planet pl, Game game, ContentManager content)
         {
             this.objects = objects;
             this.fields = fields;
             this.planet = pl;
-            this.game = g;
+            this.game = game;
             this.content = content;
         }
 
